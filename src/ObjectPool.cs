@@ -1,0 +1,60 @@
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.UI;
+
+public class ObjectPool {
+    public GameObject prefab;
+    public List<GameObject> pool;
+    Transform t;
+    public ObjectPool(GameObject prefab, int initialSize, Transform _t)
+    {
+        this.prefab = prefab;
+        pool = new List<GameObject>();
+        t = _t;
+        // The prefab itself is the first pooled item, so initialSize counts it and allocates one
+        // fewer.
+        pool.Add(prefab);
+        prefab.SetActive(false);
+        for (int i = 0; i < initialSize - 1; i++)
+        {
+            AllocateInstance();
+        }
+    }
+
+    public GameObject GetInstance()
+    {
+        // An empty pool grows by one instead of failing.
+        if (pool.Count == 0)
+        {
+            AllocateInstance();
+        }
+
+        // Get the instance from the end of the list to avoid shifting the other items to the left (removing from the beginning)
+        int i = pool.Count - 1;
+        GameObject instance = pool[i];
+
+        pool.RemoveAt(i);
+        instance.SetActive(true);
+
+        return instance;
+    }
+
+    public void ReturnInstance(GameObject instance)
+    {
+        // Nothing stops the same instance being returned twice and pooled twice.
+        instance.SetActive(false);
+        pool.Add(instance);
+    }
+
+    protected virtual GameObject AllocateInstance()
+    {
+        GameObject go = GameObject.Instantiate(prefab, t) as GameObject;
+        // Clones sit at the prefab's sibling index, keeping their draw order under t.
+        go.transform.SetSiblingIndex(prefab.transform.GetSiblingIndex());
+        go.name = prefab.name;
+        go.SetActive(false);
+        pool.Add(go);
+        return go;
+    }
+
+}
