@@ -53,6 +53,7 @@ public class Player
     /// power gauge's bolt is near its middle. Returns whether Finn was launched.</summary>
     public bool Pull(float distance, float angle)
     {
+        if (scene.tutos.Find("launch").gameObject.activeSelf) log("tutorial shown: launch");
         Transform sling = scene.slingshot.targetSling.transform;
         Vector3 start = scene.field1.InverseTransformPoint(sling.position);
         Vector3 way = new Vector3(Mathf.Cos(angle * Mathf.Deg2Rad), Mathf.Sin(angle * Mathf.Deg2Rad), 0);
@@ -87,8 +88,8 @@ public class Player
         string state = State;
         if (state != lastState)
         {
-            if (lastState == "CLOUD" || lastState == "PLANE") log(lastState == "CLOUD" && state == "TUTO" ? "cloud tutorial" : "transform ends: " + state);
-            if (state == "CLOUD" || state == "PLANE") log("transform: " + state);
+            if ((lastState == "CLOUD" || lastState == "PLANE") && state == "FLYING") log("transform ends");
+            if (lastState == "FLYING" && (state == "CLOUD" || state == "PLANE")) log("transform: " + state);
             if (state == "CRASHED") log("crash");
             lastState = state;
         }
@@ -108,19 +109,25 @@ public class Player
             log("kick lands: speed " + Speed);
         }
 
-        // Cloud: drag the kick button upward; plane: hold the screen; both let go when the transform ends.
+        // Cloud: drag the kick button up or down toward the next pickup; plane: hold the screen to climb toward it.
+        Transform target = NextPickup();
+        float climb = target == null ? 0 : (target.localPosition.y - scene.finn.localPosition.y) / Mathf.Max(1, (target.localPosition.x - scene.finn.localPosition.x) / Mathf.Max(1, Speed.x));
         if (state == "CLOUD" && scene.kickButton.enabled)
         {
             Vector3 button = Camera.main.WorldToScreenPoint(scene.kickButton.transform.position);
             if (!holding) scene.kickButton.OnPointerDown(At(button));
             holding = true;
-            dragY = Mathf.Min(dragY + 5, 150);
+            dragY += Mathf.Clamp(Mathf.Clamp(climb * 10, -150, 150) - dragY, -10, 10);
             scene.kickButton.OnDrag(At(button + new Vector3(0, dragY, 0)));
         }
         else if (state == "PLANE" && scene.planeButton.enabled)
         {
-            if (!holding) scene.planeButton.OnPointerDown(At(Vector3.zero));
-            holding = true;
+            if (climb > 0 != holding)
+            {
+                holding = climb > 0;
+                if (holding) scene.planeButton.OnPointerDown(At(Vector3.zero));
+                else scene.planeButton.OnPointerUp(At(Vector3.zero));
+            }
         }
         else if (holding && state != "TUTO")
         {
@@ -130,6 +137,22 @@ public class Player
             if (scene.planeButton.enabled) scene.planeButton.OnPointerUp(At(Vector3.zero));
         }
     }
+
+    /// <summary>The nearest pickup ahead on screen: a sandwich when energy is not full, else a cloud, a plane or a foe.</summary>
+    Transform NextPickup()
+    {
+        Transform items = scene.finnGame.bonusAndMonsters, best = null;
+        for (int i = 0; i < items.childCount; i++)
+        {
+            Transform item = items.GetChild(i);
+            float ahead = item.localPosition.x - scene.finn.localPosition.x;
+            if (!item.gameObject.activeSelf || ahead < 150 || ahead > 2500 || item.name == "Trampoline") continue;
+            if (best == null || Score(item) > Score(best) || (Score(item) == Score(best) && item.localPosition.x < best.localPosition.x)) best = item;
+        }
+        return best;
+    }
+
+    int Score(Transform item) => item.name == "Sandwich" ? 2 : item.name == "Foe" ? 0 : 1;
 
     /// <summary>A shown tutorial is read for half a second, then tapped away.</summary>
     void TapTutorials()

@@ -12,7 +12,7 @@ public static class Program
     {
         Dictionary<string, float> arg = new Dictionary<string, float>
         {
-            { "pull", 200 }, { "angle", 155 }, { "seed", 1 },
+            { "pull", 200 }, { "angle", 155 }, { "seed", 5 },
             { "sandwich", 0 }, { "power", 0 }, { "energy", 0 }, { "cloud", 0 }, { "trampoline", 0 }, { "plane", 0 },
         };
         for (int i = 0; i + 1 < args.Length; i += 2)

@@ -886,9 +886,7 @@ public class FinnGame : BGBehaviour
                     {
                         broadCastFSMEvent("GAME_NOTIFICATION");
                     }
-                    // These Invoke targets take a float parameter. Invoke can only call
-                    // parameterless methods, so the kickMultiplier change may never happen through
-                    // these calls.
+                    // Full kick strength half a second after the window opens.
                     Invoke("delayedSetKickMultiplierFull", 0.5f);
 
                     if (PlayerPrefs.GetInt("tuto_kick", 0) == 0)
@@ -929,7 +927,7 @@ public class FinnGame : BGBehaviour
     /// <summary>
     /// kickMultiplier 1 is full kick strength, used inside the low-altitude kick window.
     /// </summary>
-    private void delayedSetKickMultiplierFull(float v)
+    private void delayedSetKickMultiplierFull()
     {
         kickMultiplier = 1;
     }
@@ -937,7 +935,7 @@ public class FinnGame : BGBehaviour
     /// <summary>
     /// Outside the window a kick keeps only 20% of its strength.
     /// </summary>
-    private void delayedSetKickMultiplierSmall(float v)
+    private void delayedSetKickMultiplierSmall()
     {
         kickMultiplier = 0.2f;
     }
@@ -1647,14 +1645,13 @@ public class FinnGame : BGBehaviour
 
     private void cleanBonusAndMonsters()
     {
-        // Returning an instance to its pool may detach or reorder children of bonusAndMonsters
-        // while this index loop is running. Lookup by child.name relies on spawned items being
-        // renamed to their pool key.
+        // Lookup by child.name relies on spawned items being renamed to their pool key.
         for (int i = 0; i < bonusAndMonsters.childCount; i++)
         {
             var child = bonusAndMonsters.GetChild(i);
-            // Objects more than 1200 units behind Finn go back to their pool.
-            if (child.localPosition.x < finn.transform.localPosition.x - 1200)
+            // Objects on screen more than 1200 units behind Finn go back to their pool; inactive
+            // ones are already in it.
+            if (child.gameObject.activeSelf && child.localPosition.x < finn.transform.localPosition.x - 1200)
             {
                 poolsList[child.name].ReturnInstance(child.gameObject);
             }
