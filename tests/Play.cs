@@ -42,6 +42,36 @@ public class Play
 
     public void Frames(float seconds) => player.Frames(seconds);
 
+    /// <summary>Runs frames without the player's answers (no tutorial taps, kicks or steering).</summary>
+    public static void Raw(float seconds)
+    {
+        for (float t = 0; t < seconds; t += EngineHost.FrameTime) EngineHost.RunFrame();
+    }
+
+    public static bool RawUntil(Func<bool> done, float seconds = 10)
+    {
+        for (float t = 0; t < seconds && !done(); t += EngineHost.FrameTime) EngineHost.RunFrame();
+        return done();
+    }
+
+    /// <summary>Puts Finn low and falling, as before a kick or a crash.</summary>
+    public void Falling(float y, Vector2 v)
+    {
+        finn.localPosition = new Vector3(finn.localPosition.x, y, 0);
+        speed.Value = v;
+    }
+
+    public int Active(string name)
+    {
+        int n = 0;
+        for (int i = 0; i < game.bonusAndMonsters.childCount; i++)
+        {
+            Transform c = game.bonusAndMonsters.GetChild(i);
+            if (c.name == name && c.gameObject.activeSelf) n++;
+        }
+        return n;
+    }
+
     public bool RunUntil(Func<bool> done, float seconds = 10) => player.RunUntil(done, seconds);
 
     static FieldInfo FieldOf(Type t, string name)

@@ -257,6 +257,7 @@ namespace UnityEngine
         {
             Dictionary<Object, Object> map = new Dictionary<Object, Object>();
             GameObject clone = Copy(source, map);
+            clone.name = source.name + "(Clone)";
             foreach (KeyValuePair<Object, Object> pair in map.ToList())
             {
                 if (pair.Key is Component c && !(c is Transform)) CopyFields(c, pair.Value, c.GetType(), map);
