@@ -105,8 +105,9 @@ public class Player
         {
             if (t > Time.time) continue;
             kickEvents.Remove(t);
+            bool flying = State == "FLYING";
             scene.finn.GetComponentInChildren<KickAnim>().OnKick();
-            log("kick lands: speed " + Speed);
+            log(flying ? "kick lands: speed " + Speed : "kick clip ends, nothing to kick in " + State);
         }
 
         // Cloud: drag the kick button up or down toward the next pickup; plane: hold the screen to climb toward it.

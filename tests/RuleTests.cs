@@ -7,11 +7,6 @@ using Xunit;
 /// <summary>The rules and branches the jobs rest on, one group of cases per test.</summary>
 public class RuleTests
 {
-    static void Run(float seconds)
-    {
-        for (float t = 0; t < seconds; t += EngineHost.FrameTime) EngineHost.RunFrame();
-    }
-
     /// <summary>A launched game whose kick, cloud and plane tutorials were already seen (raw frames never stall in TUTO).</summary>
     static Play Flying()
     {
@@ -19,9 +14,6 @@ public class RuleTests
         p.Launch();
         return p;
     }
-
-    static int Count(Play p, string name) => Enumerable.Range(0, p.game.bonusAndMonsters.childCount)
-        .Select(p.game.bonusAndMonsters.GetChild).Count(c => c.name == name && c.gameObject.activeSelf);
 
     [Fact]
     public void TrophyLevelsSkipThresholdsAndPrincessLevels()
@@ -64,12 +56,12 @@ public class RuleTests
     {
         Play p = Flying();
         string[] names = { "Foe", "Sandwich", "Cloud", "Plane" };
-        int[] before = names.Select(n => Count(p, n)).ToArray();
+        int[] before = names.Select(n => p.Active(n)).ToArray();
         void Spawn(string name, params int[] added)
         {
             Play.Call(p.game, "spawnObject", 5f, new JSONObject("{\"instances\":[{\"name\":\"" + name + "\",\"chance\":1,\"hitRatio\":1,\"yMin\":-1000}]}"));
             for (int i = 0; i < names.Length; i++) before[i] += added[i];
-            Assert.Equal(before, names.Select(n => Count(p, n)).ToArray());
+            Assert.Equal(before, names.Select(n => p.Active(n)).ToArray());
         }
         Spawn("Sandwich", 0, 0, 0, 0); // full energy
         p.energy.Value--;
@@ -112,11 +104,11 @@ public class RuleTests
         Vector2 v = new Vector2(30, 0);
         p.finn.localPosition = new Vector3(p.finn.localPosition.x, 1400, 0); // 70 m: under the 71 m window at vy -18
         p.speed.Value = new Vector2(20, -18);
-        Run(0.55f);
+        Play.Raw(0.55f);
         float inside = p.game.kickAss(v).magnitude;
         Assert.Equal(new Vector2(12, 30).magnitude, inside, 3);
         p.finn.localPosition = new Vector3(p.finn.localPosition.x, 5000, 0);
-        Run(0.55f);
+        Play.Raw(0.55f);
         Assert.Equal(0.2 * inside, p.game.kickAss(v).magnitude, 3);
         Assert.DoesNotContain(EngineHost.Errors, e => e.Contains("delayedSetKickMultiplier"));
     }
@@ -150,8 +142,9 @@ public class RuleTests
         Play p = Flying();
         ParallaxPlan plan = p.scene.field1.GetComponent<ParallaxPlan>();
         float w = plan.tileWidth;
-        Run(0.6f); // the slingshot's unzoom tween still sets the camera after the level for 0.5 s
+        Play.Raw(0.6f); // the slingshot's unzoom tween still sets the camera after the level for 0.5 s
         int firstMin = int.MaxValue;
+        Dictionary<int, ParallaxTile> last = new Dictionary<int, ParallaxTile>();
         for (int f = 0; f < 120; f++)
         {
             EngineHost.RunFrame();
@@ -163,6 +156,8 @@ public class RuleTests
             Assert.All(shown, t => Assert.Equal(t.index * w, t.transform.localPosition.x));
             Assert.All(shown, t => Assert.Single(Enumerable.Range(0, 3), i => t.transform.Find("features").GetChild(i).gameObject.activeSelf));
             Assert.All(all, t => Assert.Equal(!t.gameObject.activeSelf, t.pool.pool.Contains(t.gameObject)));
+            Assert.All(shown.Where(t => last.ContainsKey(t.index)), t => Assert.Same(last[t.index], t)); // kept, not redrawn
+            last = shown.ToDictionary(t => t.index);
             firstMin = Math.Min(firstMin, imin);
         }
         Assert.True(p.scene.field1.GetComponentsInChildren<ParallaxTile>().Min(t => t.index) > firstMin + 3);
@@ -196,10 +191,10 @@ public class RuleTests
                 VersionManager.setFullVersionBought(full);
                 Play p = Flying();
                 p.Place("Foe");
-                Run(0.1f);
+                Play.Raw(0.1f);
                 p.finn.localPosition = new Vector3(p.finn.localPosition.x, 10, 0);
                 p.speed.Value = new Vector2(20, -10);
-                Run(0.1f);
+                Play.Raw(0.1f);
                 Assert.Equal("CRASHED", p.State);
                 float k = full ? 2 : 1;
                 string expected = "" + ((int)(k * p.scrollX) + (int)(k * 0.5f * Play.Get<float>(p.game, "maxSpeedReached")) + (int)(k * 10 * Play.Get<int>(p.game, "numMonsters")));
@@ -224,25 +219,25 @@ public class RuleTests
         Assert.Equal("AIMING", p.State);
         Assert.True(p.Hud("tutos/launch").activeSelf);
         Assert.NotEqual(rest, sling.localPosition);
-        Run(1);
+        Play.Raw(1);
         Assert.True((sling.localPosition - rest).magnitude < 0.01f);
 
         p.Launch();
         p.speed.Value = new Vector2(25, 0); // below friction, so the frame only adds gravity
         p.Place("Foe");
-        Run(0.01f);
+        Play.Raw(0.01f);
         Assert.Equal(new Vector2(20, -0.25f), p.speed.Value);
         p.Place("Cloud");
-        Run(0.01f);
+        Play.Raw(0.01f);
         Assert.Equal("CLOUD", p.State);
         Vector2 s = p.speed.Value;
         p.Place("Foe");
-        Run(0.01f);
+        Play.Raw(0.01f);
         Assert.Equal(s, p.speed.Value);
         Assert.Equal(2, Play.Get<int>(p.game, "numMonsters"));
 
         p.Place("Sandwich");
-        Run(0.01f);
+        Play.Raw(0.01f);
         Assert.Equal(1, PlayerPrefs.GetInt("SANDWICH_NB"));
         Assert.Equal(3, p.energy.Value);
     }
