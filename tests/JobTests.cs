@@ -69,10 +69,17 @@ public class JobTests
         Assert.Equal("" + Mathf.Round(p.finn.localPosition.y / 20), p.Text("BottomInfos/altitude"));
         Assert.InRange(Camera.main.transform.position.x - p.finn.position.x, -400, 400);
         Assert.Contains(p.scene.field1.GetComponentsInChildren<ParallaxTile>(), t => Mathf.Abs(t.transform.position.x - Camera.main.transform.position.x) < 300);
+        float width = p.finn.Find("trail").GetComponent<TrailRenderer>().startWidth;
+        Play.Raw(0.1f);
+        Assert.InRange(p.finn.Find("trail").GetComponent<TrailRenderer>().startWidth, 3, 6);
+        Assert.NotEqual(width, p.finn.Find("trail").GetComponent<TrailRenderer>().startWidth);
         p.Falling(600, new Vector2(20, -10));
-        Play.Raw(EngineHost.FrameTime);
+        Play.Raw(0.1f);
         Assert.True(p.finn.Find("finnStates/finnDown").gameObject.activeSelf);
         Assert.False(p.finn.Find("finnStates/finnRoll").gameObject.activeSelf);
+        Transform anim = p.finn.Find("finnStates/finnDown/anim");
+        Assert.Single(Enumerable.Range(0, anim.childCount), i => anim.GetChild(i).gameObject.activeSelf);
+        Assert.NotEqual(Quaternion.identity, p.finn.Find("finnStates/finnDown/kickAlert").localRotation);
         Assert.True(Play.RawUntil(() => p.State == "CRASHED", 5));
         Assert.Equal(GameScene.Ground, p.finn.localPosition.y);
     }
@@ -245,6 +252,7 @@ public class JobTests
         Play p = new Play(before: () => PlayerPrefs.SetInt("tuto_kick", 1));
         p.Launch();
         Play.Raw(1);
+        TropheesManager.savePrincess(0);
         p.Falling(20, new Vector2(20, -10));
         Assert.True(Play.RawUntil(() => p.State == "CRASHED", 1));
         Assert.True(p.finn.Find("finnStates/crashAnim").gameObject.activeSelf);
@@ -255,6 +263,9 @@ public class JobTests
         Assert.True(Play.RawUntil(() => GameObject.Find("BestDistanceFlag").transform.position.x > 0, 3));
         Assert.Equal(distance * 100, GameObject.Find("BestDistanceFlag").transform.localPosition.x, 2);
         Assert.Equal(distance, PlayerPrefs.GetFloat("bestDistance"));
+        Assert.True(Play.RawUntil(() => p.Hud("TrophyAnimation").activeSelf, 5));
+        Assert.Equal(new[] { "princess" }, Enumerable.Range(0, 5).Select(i => p.Hud("TrophyAnimation/Root/Trophy/TrophyFront").transform.GetChild(i)).Where(c => c.gameObject.activeSelf).Select(c => c.name));
+        Assert.True(p.Hud("TrophyAnimation/Root/Trophy/TrophyFront/princess/Texts/level1").activeSelf);
         Assert.True(Play.RawUntil(() => p.Hud("ScorePanel/total").activeSelf, 10));
         Play.Raw(2.5f);
         Assert.Equal(Mathf.Round(distance) + " M", p.Text("ScorePanel/distance/num"));
@@ -262,8 +273,8 @@ public class JobTests
         Assert.True(p.Hud("ScorePanel/distance/badge").activeSelf);
         int total = int.Parse(p.Text("ScorePanel/total/coins"));
         Assert.True(total > 0);
-        Assert.Equal(total, PlayerPrefs.GetInt("userBalance"));
-        Assert.Equal("" + total, p.game.coinsText.text);
+        Assert.Equal(total + 500, PlayerPrefs.GetInt("userBalance"));
+        Assert.Equal("" + (total + 500), p.game.coinsText.text);
         p.game.hideBottomLine();
         Assert.False(p.Hud("ScorePanel").activeSelf);
         Assert.False(p.Hud("ScorePanel/distance/badge").activeSelf);

@@ -70,8 +70,6 @@ namespace UnityEngine
             EngineHost.objects.Add(this);
         }
 
-        public GameObject() : this("New Game Object") { }
-
         public Transform transform { get; private set; }
         public GameObject gameObject => this;
         public bool activeSelf => active;
