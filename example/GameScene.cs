@@ -52,12 +52,12 @@ public class GameScene
 
     static Text Label(string name, Transform parent, float x = 0, float y = 0) => UiObj(name, parent, x, y).AddComponent<Text>();
 
-    static T Element<T>(GameObject o, string name, string category) where T : Component
+    static GameObject Element(GameObject o, string name, string category)
     {
         UIElement e = o.AddComponent<UIElement>();
         e.elementName = name;
         e.elementCategory = category;
-        return o.GetComponent<T>();
+        return o;
     }
 
     void Build()
@@ -67,7 +67,7 @@ public class GameScene
 
         // Camera, with the HUD canvas in front of it (a canvas in camera space: one unit per pixel).
         GameObject rig = Obj("CameraRig", null);
-        GameObject cam = Obj("Main Camera", rig.transform, 0, 300);
+        GameObject cam = Obj("Main Camera", rig.transform);
         cam.transform.localPosition = new Vector3(0, 300, -1000);
         Camera camera = cam.AddComponent<Camera>();
         GameObject hudCanvas = UiObj("HUDCanvas", cam.transform, 0, 0, Screen.width, Screen.height);
@@ -86,6 +86,8 @@ public class GameScene
         notifData = notif.AddComponent<NotifData>();
         DeclareBanner(notif.AddComponent<PlayMakerFSM>().Fsm);
 
+        // The HUD is loaded before the game object, so its scripts start first (FinnGame.Start fills the
+        // energy bar that FinnEnergyBar.Start looks up); it is activated after FinnGame's Awake.
         BuildHud(data, camera);
         // The game object, inactive until its inspector fields are set.
         GameObject game = Obj("Game", null);
@@ -112,7 +114,7 @@ public class GameScene
 
         BuildSlingshot(field.transform);
 
-        FieldsOfFinnGame(game, level, tower, bonusAndMonsters);
+        FieldsOfFinnGame(tower, bonusAndMonsters);
         field.AddComponent<ParallaxPlan>().tileSetArray = new[] { new TilesSet { tile = tile.GetComponent<ParallaxTile>() } };
         game.SetActive(true);
         hudCanvas.SetActive(true);
@@ -196,7 +198,7 @@ public class GameScene
     void BuildHud(JSONObject data, Camera camera)
     {
         scorePanel = UiObj("ScorePanel", hud, 0, 0, 600, 400).transform;
-        Element<Transform>(scorePanel.gameObject, "ScorePanel", "HUD");
+        Element(scorePanel.gameObject, "ScorePanel", "HUD");
         foreach (string score in new[] { "distance", "speed", "monsters" })
         {
             Transform l = Obj(score, scorePanel).transform;
@@ -206,8 +208,8 @@ public class GameScene
         }
         GameObject total = Obj("total", scorePanel);
         Label("coins", total.transform, 200);
-        Element<Transform>(total, "ScoreTotal", "HUD").gameObject.SetActive(false);
-        foreach (string who in new[] { "finn", "jack" }) Element<Transform>(UiObj(who, scorePanel), who, "ScorePannel").gameObject.SetActive(false);
+        Element(total, "ScoreTotal", "HUD").SetActive(false);
+        foreach (string who in new[] { "finn", "jack" }) Element(UiObj(who, scorePanel), who, "ScorePannel").SetActive(false);
 
         GameObject trophy = Obj("TrophyAnimation", hud);
         trophy.AddComponent<Animator>();
@@ -248,11 +250,11 @@ public class GameScene
 
         GameObject topLeft = UiObj("TopLeftInfos", hud, -400, 330);
         Label("distance", topLeft.transform);
-        Element<Transform>(topLeft, "TopLeftInfos", "HUD");
+        Element(topLeft, "TopLeftInfos", "HUD");
         GameObject bottom = UiObj("BottomInfos", hud, 0, -330);
         Label("altitude", bottom.transform, -100);
         Label("speed", bottom.transform, 100);
-        Element<Transform>(bottom, "BottomInfos", "HUD");
+        Element(bottom, "BottomInfos", "HUD");
         GameObject line = UiObj("bottomLine", hud, 0, -360, 800, 10);
         Transform checkPoints = Obj("checkPoints", line.transform).transform;
         for (int i = 0; i < data["towersPositions"].list.Count; i++) Obj("checkPoint" + i, checkPoints, 100 * (i + 1));
@@ -274,14 +276,14 @@ public class GameScene
         GameObject plane = UiObj("planeButton", hud, 0, 0, Screen.width, Screen.height);
         planeButton = plane.AddComponent<PlaneControllerScript>();
 
-        Element<Transform>(UiObj("PauseScreen", hud), "PauseScreen", "HUD").gameObject.SetActive(false);
-        Element<Transform>(UiObj("BtnPause", hud, 480, 350), "BtnPause", "HUD");
+        Element(UiObj("PauseScreen", hud), "PauseScreen", "HUD").SetActive(false);
+        Element(UiObj("BtnPause", hud, 480, 350), "BtnPause", "HUD");
         GameObject power = UiObj("PowerGame", hud, 0, 300, 600, 40);
         powerGame = power.AddComponent<PowerGame>();
         UiObj("lightningbolt", power.transform).AddComponent<Image>();
     }
 
-    void FieldsOfFinnGame(GameObject game, GameObject level, GameObject tower, GameObject bonusAndMonsters)
+    void FieldsOfFinnGame(GameObject tower, GameObject bonusAndMonsters)
     {
         finnGame.finn = finn;
         finnGame.topLeftInfos = hud.Find("TopLeftInfos").gameObject;
