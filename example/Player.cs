@@ -68,7 +68,7 @@ public class Player
         scene.slingshot.OnPointerUp(AtWorld(sling.position));
         bool launched = State != "AIMING";
         log(launched ? "launch: speed " + Speed + ", power gauge bolt at " + Mathf.Round(bolt.localPosition.x)
-                     : "failed launch: pull " + distance + " is too weak, the sling springs back");
+                     : "failed launch: a pull of " + distance + " toward " + angle + " degrees is not full, the sling springs back");
         return launched;
     }
 

@@ -44,7 +44,7 @@ public static class Program
         if (!player.Pull(arg["pull"], arg["angle"]))
         {
             player.Frames(1);
-            player.Pull(200, arg["angle"]);
+            player.Pull(200, 155);
         }
         int second = 0;
         player.RunUntil(() =>
