@@ -1,5 +1,5 @@
 // The engine's part of loading the game scene: the objects, components and inspector fields that the
-// scripts look up (shared/scene.md), the prefabs registered for Resources.Load, and the GameManager state
+// scripts look up, the prefabs registered for Resources.Load, and the GameManager state
 // machine that the scene's PlayMaker graph holds. Art is blank: Images and Texts with no sprite or font.
 using System;
 using System.Collections.Generic;
@@ -78,6 +78,8 @@ public class GameScene
         hudCanvas.AddComponent<Canvas>();
         hud = hudCanvas.transform;
 
+        // The ads service, before the game object so that FinnGame.Awake subscribes to its AdFinished.
+        Obj("Ads", null).AddComponent<AdsController>();
         GameObject manager = Obj("GameManager", null);
         gameManager = manager.AddComponent<PlayMakerFSM>();
         DeclareVariables();
@@ -324,7 +326,7 @@ public class GameScene
         banner.AddTransition("SHOW", "FINISHED", "IDLE");
     }
 
-    /// <summary>The GameManager graph of shared/scene.md: states, transitions and the actions that call the scripts.</summary>
+    /// <summary>The GameManager graph: states, transitions and the actions that call the scripts.</summary>
     void DeclareStates()
     {
         FsmVector2 speed = Fsm.Variables.GetFsmVector2("currentSpeed");

@@ -5,17 +5,13 @@ using System.Text.Json;
 
 public class JSONObject
 {
-    public enum Type { NULL, STRING, NUMBER, OBJECT, ARRAY, BOOL }
-
-    public Type type = Type.NULL;
     public List<JSONObject> list = new List<JSONObject>();
     public List<string> keys = new List<string>();
     public float n;
     public string str;
-    public bool b;
 
     // An empty object.
-    public JSONObject() { type = Type.OBJECT; }
+    public JSONObject() { }
 
     public JSONObject(string text)
     {
@@ -33,7 +29,6 @@ public class JSONObject
         switch (e.ValueKind)
         {
             case JsonValueKind.Object:
-                type = Type.OBJECT;
                 foreach (JsonProperty p in e.EnumerateObject())
                 {
                     keys.Add(p.Name);
@@ -41,17 +36,10 @@ public class JSONObject
                 }
                 break;
             case JsonValueKind.Array:
-                type = Type.ARRAY;
                 foreach (JsonElement item in e.EnumerateArray()) list.Add(new JSONObject(item));
                 break;
-            case JsonValueKind.String: type = Type.STRING; str = e.GetString(); break;
-            case JsonValueKind.Number:
-                type = Type.NUMBER;
-                n = (float)e.GetDouble();
-                break;
-            case JsonValueKind.True: type = Type.BOOL; b = true; break;
-            case JsonValueKind.False: type = Type.BOOL; b = false; break;
-            default: type = Type.NULL; break;
+            case JsonValueKind.String: str = e.GetString(); break;
+            case JsonValueKind.Number: n = (float)e.GetDouble(); break;
         }
     }
 
@@ -70,8 +58,7 @@ public class JSONObject
 
     public void AddField(string name, int value)
     {
-        type = Type.OBJECT;
         keys.Add(name);
-        list.Add(new JSONObject { type = Type.NUMBER, n = value });
+        list.Add(new JSONObject { n = value });
     }
 }

@@ -4,7 +4,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 
-public enum LeanTweenType { notUsed, linear, easeOutQuad, easeInQuad, easeInOutQuad, easeOutElastic }
+public enum LeanTweenType { linear, easeOutQuad, easeInOutQuad, easeOutElastic }
 
 public class LTDescr
 {
@@ -70,7 +70,6 @@ public class LTDescr
         switch (ease)
         {
             case LeanTweenType.easeOutQuad: return LeanTween.easeOutQuad(0, 1, r);
-            case LeanTweenType.easeInQuad: return LeanTween.easeInQuad(0, 1, r);
             case LeanTweenType.easeInOutQuad: return LeanTween.easeInOutQuad(0, 1, r);
             case LeanTweenType.easeOutElastic: return LeanTween.easeOutElastic(0, 1, r);
             default: return LeanTween.linear(0, 1, r);

@@ -316,7 +316,7 @@ public class JobTests
     [Fact]
     public void PauseResumeHome()
     {
-        Play p = new Play(before: () => new GameObject("Ads").AddComponent<AdsController>());
+        Play p = new Play();
         p.game.SendMessage("OnApplicationFocus", false);
         Assert.Equal(1, Time.timeScale);
         p.Launch();

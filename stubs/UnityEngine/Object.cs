@@ -206,8 +206,6 @@ namespace UnityEngine
     {
         public void Invoke(string methodName, float time) => EngineHost.invokes.Add(new EngineHost.Pending(this, methodName, Time.time + time));
 
-        public void CancelInvoke() => EngineHost.invokes.RemoveAll(p => p.owner == this);
-
         public void CancelInvoke(string methodName) => EngineHost.invokes.RemoveAll(p => p.owner == this && p.method == methodName);
 
         public Coroutine StartCoroutine(IEnumerator routine)
