@@ -769,7 +769,10 @@ public class FinnGame : BGBehaviour
         if (newValue > oldBestValue)
         {
             PlayerPrefs.SetInt(saveName, newValue);
-            AnalyticsController.Instance.BestDistanceReached(newValue);
+            if (saveName == "maxDistance")
+            {
+                AnalyticsController.Instance.BestDistanceReached(newValue);
+            }
         }
         scorePanel.transform.Find(textName).Find("badge").gameObject.SetActive((newValue > oldBestValue));
         scorePanel.transform.Find(textName).Find("num").GetComponent<UnityEngine.UI.Text>().color = newValue <= oldBestValue ? Color.white : (Color)new Color32(249, 184, 8, 255);
@@ -1566,14 +1569,14 @@ public class FinnGame : BGBehaviour
             }
             Vector2 simulSpeed = currentSpeed.Value;
             Vector2 pos2;
-            float x1 = finn.transform.localPosition.x;
+            float x1 = finnStartPos.x;
             float x2 = finn.transform.localPosition.x;
 
             float y1 = finn.transform.localPosition.y;
             float y2 = finn.transform.localPosition.y;
             pos2 = new Vector2(simulSpeed.x, simulSpeed.y);
             // Forward-simulates the current trajectory one frame per step, up to 80 frames,
-            // stopping once the horizontal travel passes spawnDist metres (spawnDist * 100 units).
+            // stopping once the predicted x passes spawnDist metres from the start (spawnDist * 100 units).
             // Gravity and the vertical speed floor match finnFly, so a forced hit lands on Finn's
             // predicted path.
             for (int i = 0; i < 80; i++)

@@ -68,8 +68,8 @@ public class TropheesManager {
         int nb = PlayerPrefs.GetInt("PRINCESS_NB", 0);
         nb++;
         PlayerPrefs.SetInt("PRINCESS_NB", nb);
-        // Level 4 is stored once 99 such saves have been counted.
-        if (nb >= PRINCESS_NB)
+        // Level 4 is stored, and reported as new, on the 99th such save.
+        if (nb == PRINCESS_NB)
         {
             PlayerPrefs.SetInt(PRINCESS_TROPHEE, 4);
             return true;

@@ -230,6 +230,7 @@ public class DragCloudScript : BGBehaviour, IDragHandler, IPointerDownHandler, I
         Vector2 dpos;
         RectTransformUtility.ScreenPointToLocalPointInRectangle(GetComponentInParent<Canvas>().GetComponent<RectTransform>(), pos, Camera.main, out dpos);
         startDragPos = dpos;
+        dragPoint = dpos;
         dragging = true;
     }
 

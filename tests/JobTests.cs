@@ -54,7 +54,7 @@ public class JobTests
     [Fact]
     public void Fly()
     {
-        Play p = new Play();
+        Play p = new Play(before: () => PlayerPrefs.SetInt("tuto_kick", 1));
         p.Launch();
         p.energy.Value = 0;
         Vector2 v = p.speed.Value;
@@ -89,11 +89,12 @@ public class JobTests
     {
         Play p = new Play(before: () => PlayerPrefs.SetInt("tuto_kick", 1));
         p.Launch();
+        Play.Raw(1);
         p.Falling(1500, new Vector2(30, 5));
         p.energy.Value = 2;
         Assert.True(Play.RawUntil(() => p.Active("Sandwich") > 0, 2));
         Transform sandwich = p.game.bonusAndMonsters.GetComponentsInChildren<BonusSandwich>()[0].transform;
-        Assert.True(sandwich.localPosition.x > p.finn.localPosition.x);
+        Assert.InRange(sandwich.localPosition.x - p.finn.localPosition.x, 900, 1600); // in the window 10 to 15 m ahead
         Assert.Equal(2, PlayerPrefs.GetInt("firstSandwich"));
         float at = sandwich.localPosition.x;
         Assert.True(Play.RawUntil(() => p.finn.localPosition.x > at + 1300, 5));
@@ -177,6 +178,10 @@ public class JobTests
         Assert.InRange(p.speed.Value.y, 14.5f, 15.5f);
         drag.OnPointerUp(null);
         Assert.Equal(0, p.speed.Value.y);
+        drag.OnPointerDown(new PointerEventData(EventSystem.current) { position = at }); // pressed again, not dragged
+        Play.Raw(EngineHost.FrameTime);
+        Assert.Equal(0, p.speed.Value.y);
+        drag.OnPointerUp(null);
         Assert.True(Play.RawUntil(() => p.State == "FLYING", 4));
         Assert.True(p.finn.Find("finnStates/finnDown").gameObject.activeSelf);
         Assert.Equal(1, PlayerPrefs.GetInt("CLOUD_NB"));
