@@ -40,7 +40,7 @@ public class BGBehaviour : MonoBehaviour
             }
         }
 
-        Debug.Log(String.Empty + m);
+        Debug.Log(m);
     }
 
     /// <summary>
@@ -59,7 +59,7 @@ public class BGBehaviour : MonoBehaviour
                 m = m + " ";
             }
         }
-        Debug.Log(String.Empty + m);
+        Debug.Log(m);
         if (DebugConsole.instance)
         {
             DebugConsole.instance.addLine(m);
@@ -196,7 +196,6 @@ public class BGBehaviour : MonoBehaviour
 		pointerEventData.position = new Vector2((int)x, (int)y);
 		
 		List<RaycastResult> raycastResultList = new List<RaycastResult>();
-		raycastResultList.Clear();
 		EventSystem.current.RaycastAll(pointerEventData, raycastResultList);
 
 		foreach (RaycastResult rr in raycastResultList)

@@ -138,7 +138,6 @@ public class FinnGame : BGBehaviour
         NotificationCenter.DefaultCenter.AddObserver(this, "hideTutoMissions");
 
         camStartPos = Camera.main.transform.localPosition;
-        camCurrentPos = new Vector3();
         camCurrentPos = Camera.main.transform.localPosition;
 
         gameManager = GameObject.Find("GameManager").GetComponent<PlayMakerFSM>();
@@ -665,7 +664,7 @@ public class FinnGame : BGBehaviour
         // The balance is saved at once. The counter animation only shows the gain after the delay.
         StartCoroutine(incrementUserMoney(currentCoins, coinsFromDistance + coinsFromSpeed + coinsFromMonsters, coinsText, coinsFromMonsters > 0 ? 3 : 2.2f));
         currentCoins += coinsFromDistance + coinsFromSpeed + coinsFromMonsters;
-        PlayerPrefs.SetInt("userBalance", (currentCoins));
+        PlayerPrefs.SetInt("userBalance", currentCoins);
     }
 
     private void showScorePanel()
@@ -1178,7 +1177,7 @@ public class FinnGame : BGBehaviour
         // Speed is per frame at baseFPS, so the time delta is converted into frames.
         Vector3 delta = speed * (timeDelta * baseFPS);
         delta.y += gravity * gravity * timeDelta * timeDelta;
-        return (postition + delta);
+        return postition + delta;
     }
 
     private float smoothedTime()
@@ -1436,7 +1435,7 @@ public class FinnGame : BGBehaviour
         var currentCoins = PlayerPrefs.GetInt("userBalance", 0);
         StartCoroutine(incrementUserMoney(currentCoins, 500, coinsText, 2.1f, true));
         currentCoins += 500;
-        PlayerPrefs.SetInt("userBalance", (currentCoins));
+        PlayerPrefs.SetInt("userBalance", currentCoins);
     }
 
     private void generateStuffs()
@@ -1561,29 +1560,27 @@ public class FinnGame : BGBehaviour
             {
                 // A miss shifts the spawn up or down by 200 to 400 units. The integer
                 // Random.Range(0, 2) returns 0 or 1, which maps to a sign of -1 or +1.
-                shiftY = (((int)UnityEngine.Random.Range(0, 2)) * 2 - 1) * (200.0f + UnityEngine.Random.Range(0f, 200.0f));
+                shiftY = (UnityEngine.Random.Range(0, 2) * 2 - 1) * (200.0f + UnityEngine.Random.Range(0f, 200.0f));
             }
             else
             {
                 shiftY = 0;
             }
             Vector2 simulSpeed = currentSpeed.Value;
-            Vector2 pos2;
             float x1 = finnStartPos.x;
             float x2 = finn.transform.localPosition.x;
 
             float y1 = finn.transform.localPosition.y;
             float y2 = finn.transform.localPosition.y;
-            pos2 = new Vector2(simulSpeed.x, simulSpeed.y);
             // Forward-simulates the current trajectory one frame per step, up to 80 frames,
             // stopping once the predicted x passes spawnDist metres from the start (spawnDist * 100 units).
             // Gravity and the vertical speed floor match finnFly, so a forced hit lands on Finn's
             // predicted path.
             for (int i = 0; i < 80; i++)
             {
-                x2 += pos2.x;
-                y2 += pos2.y;
-                pos2.y = Mathf.Max(pos2.y - gravity, -maxVerticalSpeed);
+                x2 += simulSpeed.x;
+                y2 += simulSpeed.y;
+                simulSpeed.y = Mathf.Max(simulSpeed.y - gravity, -maxVerticalSpeed);
                 if (x2 - x1 > (spawnDist * 100))
                 {
                     break;
@@ -1685,9 +1682,8 @@ public class FinnGame : BGBehaviour
         Vector3 globalZCamOffsetVector = new Vector3(0, 0, 0);
         if (IsGlobalZCamOffsetActive)
         {
-            float ratio = 1;
             // The automatic zoom-out fades from -700 at ground level to 0 at 2000 units of height.
-            globalZCamOffsetVector.z = (ratio - Mathf.Clamp((finn.transform.localPosition.y - GroundPosition) / 2000, 0, 1)) * -700;
+            globalZCamOffsetVector.z = (1 - Mathf.Clamp((finn.transform.localPosition.y - GroundPosition) / 2000, 0, 1)) * -700;
         }
         Camera.main.transform.localPosition = localToLocal(cameraTarget.transform.parent, Camera.main.transform.parent, cameraTarget.transform.localPosition) + currentCamTargetOffset;
         // The camera offset moves a fixed fraction of the remaining gap each frame, so it eases

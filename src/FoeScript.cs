@@ -40,7 +40,7 @@ public class FoeScript : MonoBehaviour {
     void bam()
     {
         // Named "bam" so setVisible skips it and the burst stays shown after the foe hides.
-        bamObj = Instantiate(bamPrefab, this.transform) as GameObject;
+        bamObj = Instantiate(bamPrefab, this.transform);
         bamObj.name = "bam";
         bamObj.transform.localPosition = Vector3.zero;
         Invoke("hideMe", 0.2f);

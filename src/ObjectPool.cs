@@ -48,7 +48,7 @@ public class ObjectPool {
 
     protected virtual GameObject AllocateInstance()
     {
-        GameObject go = GameObject.Instantiate(prefab, t) as GameObject;
+        GameObject go = GameObject.Instantiate(prefab, t);
         // Clones sit at the prefab's sibling index, keeping their draw order under t.
         go.transform.SetSiblingIndex(prefab.transform.GetSiblingIndex());
         go.name = prefab.name;

@@ -22,8 +22,7 @@ public class PlaneControllerScript : BGBehaviour ,IPointerDownHandler,IPointerUp
 		currentSpeed = FindObjectOfType<FinnGame> ().currentSpeed;
 		finnGame = FindObjectOfType<FinnGame> ();
 		// Base speed is read on each enable, so after a reset it starts with y at 0.
-		startCurrentSpeed = new Vector2 (currentSpeed.Value.x, currentSpeed.Value.y);
-		currentSpeed.Value = new Vector2 (startCurrentSpeed.x, startCurrentSpeed.y);
+		startCurrentSpeed = currentSpeed.Value;
 		dragging=false;
 		currentY=0;
 		tgtY=-7;

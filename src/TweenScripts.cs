@@ -194,7 +194,7 @@ public class DragCloudScript : BGBehaviour, IDragHandler, IPointerDownHandler, I
         currentSpeed = FindObjectOfType<FinnGame>().currentSpeed;
         // The speed at enable time is the baseline that drags offset from and that release
         // restores.
-        startCurrentSpeed = new Vector2(currentSpeed.Value.x,currentSpeed.Value.y);
+        startCurrentSpeed = currentSpeed.Value;
     }
 
     private void OnDisable()
@@ -236,11 +236,10 @@ public class DragCloudScript : BGBehaviour, IDragHandler, IPointerDownHandler, I
 
     void updatePosition(Vector2 mp)
     {
-        float x = mp.x - startDragPos.x;
         float y = mp.y - startDragPos.y;
         // Only vertical speed changes: the drag distance divided by 10, clamped to ±30, e.g. 150
         // units up adds 15 and 500 up adds 30.
-        currentSpeed.Value = new Vector2(currentSpeed.Value.x,startCurrentSpeed.y + Mathf.Clamp(y/10,-10*3,10*3));
+        currentSpeed.Value = new Vector2(currentSpeed.Value.x,startCurrentSpeed.y + Mathf.Clamp(y/10,-30,30));
     }
 
     public void OnPointerUp(PointerEventData eventData)
@@ -312,14 +311,12 @@ public class DragSlingshot : BGBehaviour, IDragHandler, IPointerDownHandler, IPo
         RectTransformUtility.ScreenPointToLocalPointInRectangle(GetComponentInParent<Canvas>().GetComponent<RectTransform>(), pos, Camera.main, out dpos);
         // Stores the grab offset from the sling so the sling does not jump to the pointer on the
         // first drag.
-        startDragPos = new Vector2(dpos.x, dpos.y) - (Vector2)targetSling.transform.localPosition;
+        startDragPos = dpos - (Vector2)targetSling.transform.localPosition;
         NotificationCenter.DefaultCenter.PostNotification(this, "hideTutoLaunch");
 
     }
     void updatePosition(Vector2 mp)
     {
-        GameObject obj = targetSling;
-
         float x = mp.x - startDragPos.x;
         float y = mp.y - startDragPos.y;
 
@@ -347,7 +344,7 @@ public class DragSlingshot : BGBehaviour, IDragHandler, IPointerDownHandler, IPo
         bool cd3 = y - startPos.y < 100;
         gameManager.Fsm.Variables.FindFsmBool("isStringTensionMax").Value = cd1 && cd2 && cd3;
 
-        obj.transform.localPosition = new Vector3(x, y, 0);
+        targetSling.transform.localPosition = new Vector3(x, y, 0);
         updateRotation();
 
     }
