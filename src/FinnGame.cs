@@ -523,7 +523,7 @@ public class FinnGame : BGBehaviour
         updateBottomLine();
     }
 
-    private void resetHihPriority()
+    private void resetHighPriority()
     {
         highPriorityNotifPlaying = false;
     }
@@ -539,12 +539,12 @@ public class FinnGame : BGBehaviour
                 towerChecked = true;
                 // The high-priority flag blocks kick and punch banners for 2 seconds, or 4 seconds
                 // when a trophy alert is also queued 2 seconds later.
-                var hideHigriority = 2f;
+                var hideHighPriority = 2f;
                 highPriorityNotifPlaying = true;
                 if (TropheesManager.savePrincess(lastTowerIndex))
                 {
                     alertTrophee(2f);
-                    hideHigriority = 4f;
+                    hideHighPriority = 4f;
                 }
                 sfx("princess", 1);
                 sfxWithDelay("kiss", 0.1f, 1);
@@ -559,7 +559,7 @@ public class FinnGame : BGBehaviour
                     finn.transform.Find("LoveAnim").GetComponent<ParticleSystem>().Stop();
                     finn.transform.Find("LoveAnim").GetComponent<ParticleSystem>().Play();
                 }
-                Invoke("resetHihPriority", hideHigriority);
+                Invoke("resetHighPriority", hideHighPriority);
                 lastTowerIndex++;
             }
             else
@@ -813,12 +813,12 @@ public class FinnGame : BGBehaviour
         // The fall speed is capped at maxVerticalSpeed. The spawn simulation applies the same cap.
         newSpeed.y = Mathf.Max(newSpeed.y, -maxVerticalSpeed);
         currentSpeed.Value = newSpeed;
-        var f = PlayMakerGlobals.Instance.Variables.GetFsmFloat("PowerRatio").Value; //get the power ratio
+        var powerRatio = PlayMakerGlobals.Instance.Variables.GetFsmFloat("PowerRatio").Value;
         // Top speed scales with the PowerRatio upgrade. For example, 97 * 1.2 gives a cap of
         // 116.4.
-        if (currentSpeed.Value.magnitude > maxSpeedAllowed * f)
+        if (currentSpeed.Value.magnitude > maxSpeedAllowed * powerRatio)
         {
-            currentSpeed.Value = currentSpeed.Value.normalized * maxSpeedAllowed * f;
+            currentSpeed.Value = currentSpeed.Value.normalized * maxSpeedAllowed * powerRatio;
         }
 
         // Position advances by newSpeed from before the top-speed clamp, so the clamp takes effect
@@ -973,16 +973,16 @@ public class FinnGame : BGBehaviour
             return;
         }
         // The trampoline is placed 500 units ahead of Finn, at ground height.
-        Vector3 objordinate = new Vector3(finn.transform.localPosition.x + 500, GroundPosition);
+        Vector3 trampolinePos = new Vector3(finn.transform.localPosition.x + 500, GroundPosition);
         lastTrampolineTime = Time.time;
 
-        var finnposBonusCanvasSpace = localToLocal(finn.transform.parent, bonusAndMonsters, objordinate);
+        var trampolinePosBonusCanvasSpace = localToLocal(finn.transform.parent, bonusAndMonsters, trampolinePos);
         if (poolsList["Trampoline"] != null)
         {
             trampoline = poolsList["Trampoline"].GetInstance();
             trampoline.name = "Trampoline";
             trampoline.GetComponent<BonusTrampoline>().OnSpawn(finn, gameManager.Fsm, Mathf.Abs(currentSpeed.Value.x * 2.2f));
-            trampoline.transform.localPosition = new Vector3(finnposBonusCanvasSpace.x, -50);
+            trampoline.transform.localPosition = new Vector3(trampolinePosBonusCanvasSpace.x, -50);
         }
     }
 
@@ -1172,12 +1172,12 @@ public class FinnGame : BGBehaviour
         dragCloudScript.gameObject.GetComponent<UnityEngine.UI.Button>().enabled = true;
     }
 
-    private Vector3 predictPosition(Vector3 postition, Vector3 speed, float timeDelta)
+    private Vector3 predictPosition(Vector3 position, Vector3 speed, float timeDelta)
     {
         // Speed is per frame at baseFPS, so the time delta is converted into frames.
         Vector3 delta = speed * (timeDelta * baseFPS);
         delta.y += gravity * gravity * timeDelta * timeDelta;
-        return postition + delta;
+        return position + delta;
     }
 
     private float smoothedTime()
@@ -1625,7 +1625,7 @@ public class FinnGame : BGBehaviour
                     PlayerPrefs.SetInt("firstSandwich", 2);
                     PlayerPrefs.Save();
                 }
-                var objordinateBonusCanvasSpace = localToLocal(finn.transform.parent, bonusAndMonsters, new Vector3(x2, y2));
+                var spawnPosBonusCanvasSpace = localToLocal(finn.transform.parent, bonusAndMonsters, new Vector3(x2, y2));
                 // The dictionary indexer throws if bestoption has no pool entry at all. The null
                 // check only covers a key that is present with a null value.
                 if (poolsList[bestoption] != null)
@@ -1633,7 +1633,7 @@ public class FinnGame : BGBehaviour
                     var item = poolsList[bestoption].GetInstance();
                     item.name = bestoption;
                     item.SendMessage("OnSpawn", SendMessageOptions.DontRequireReceiver);
-                    item.transform.localPosition = new Vector3(objordinateBonusCanvasSpace.x, objordinateBonusCanvasSpace.y);
+                    item.transform.localPosition = new Vector3(spawnPosBonusCanvasSpace.x, spawnPosBonusCanvasSpace.y);
                 }
                 else
                 {

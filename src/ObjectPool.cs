@@ -5,12 +5,12 @@ using UnityEngine.UI;
 public class ObjectPool {
     public GameObject prefab;
     public List<GameObject> pool;
-    Transform t;
-    public ObjectPool(GameObject prefab, int initialSize, Transform _t)
+    Transform parent;
+    public ObjectPool(GameObject prefab, int initialSize, Transform parent)
     {
         this.prefab = prefab;
         pool = new List<GameObject>();
-        t = _t;
+        this.parent = parent;
         // The prefab itself is the first pooled item, so initialSize counts it and allocates one
         // fewer.
         pool.Add(prefab);
@@ -48,8 +48,8 @@ public class ObjectPool {
 
     protected virtual GameObject AllocateInstance()
     {
-        GameObject go = GameObject.Instantiate(prefab, t);
-        // Clones sit at the prefab's sibling index, keeping their draw order under t.
+        GameObject go = GameObject.Instantiate(prefab, parent);
+        // Clones sit at the prefab's sibling index, keeping their draw order under parent.
         go.transform.SetSiblingIndex(prefab.transform.GetSiblingIndex());
         go.name = prefab.name;
         go.SetActive(false);

@@ -330,19 +330,19 @@ public class DragSlingshot : BGBehaviour, IDragHandler, IPointerDownHandler, IPo
         }
         // Tension tests use the sling's position from the previous drag step, as it is moved only
         // afterwards.
-        bool cd1 = (targetSling.transform.localPosition - startPos).magnitude > range - 20;
+        bool isFullyPulled = (targetSling.transform.localPosition - startPos).magnitude > range - 20;
         FinnGame.stringLength = (targetSling.transform.localPosition - startPos).magnitude;
         // Parent tilts 0 to 15 degrees in proportion to pull, e.g. a 100-unit pull gives 7.5
         // degrees.
-        targetSling.transform.parent.localRotation = Quaternion.Euler(0, 0, Mathf.Clamp(15 * FinnGame.stringLength / 200, 0, 15));
+        targetSling.transform.parent.localRotation = Quaternion.Euler(0, 0, Mathf.Clamp(15 * FinnGame.stringLength / range, 0, 15));
 
         // Angle between the mirrored pull and +x; the 0 to 90 range requires the sling pulled left
         // and up.
         float ang = Vector2.Angle(new Vector2(-delta.x, delta.y), new Vector2(1, 0));
-        bool cd2 = ang > 0 && ang < 90;
+        bool isPulledBack = ang > 0 && ang < 90;
         // Max tension also needs the sling less than 100 units above its rest height.
-        bool cd3 = y - startPos.y < 100;
-        gameManager.Fsm.Variables.FindFsmBool("isStringTensionMax").Value = cd1 && cd2 && cd3;
+        bool isNotTooHigh = y - startPos.y < 100;
+        gameManager.Fsm.Variables.FindFsmBool("isStringTensionMax").Value = isFullyPulled && isPulledBack && isNotTooHigh;
 
         targetSling.transform.localPosition = new Vector3(x, y, 0);
         updateRotation();
